@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Kz.BelvaTro.X509;
+using Kz.GammaTech.X509;
 using System.IO;
-using Kz.BelvaTro.Utilities.Encoders;
-using Kz.BelvaTro.Pkcs;
-using Kz.BelvaTro.Crypto;
+using Kz.GammaTech.Utilities.Encoders;
+using Kz.GammaTech.Pkcs;
+using Kz.GammaTech.Crypto;
 using System.DirectoryServices.Protocols;
 using System.Net;
 using System.Collections;
@@ -56,11 +56,11 @@ namespace ExampleCRL
 
             // One parser reads both embedded certificates and later the root certificate. Only the
             // two embedded serial numbers go into the list.
-            Kz.BelvaTro.X509.X509CertificateParser certParser = new Kz.BelvaTro.X509.X509CertificateParser();
-            Kz.BelvaTro.X509.X509Certificate x509Cert1 = certParser.ReadCertificate(cert1);
+            Kz.GammaTech.X509.X509CertificateParser certParser = new Kz.GammaTech.X509.X509CertificateParser();
+            Kz.GammaTech.X509.X509Certificate x509Cert1 = certParser.ReadCertificate(cert1);
 
-            Kz.BelvaTro.X509.X509Certificate x509Cert2 = certParser.ReadCertificate(cert2);
-            Kz.BelvaTro.X509.X509V2CrlGenerator crlGen = new X509V2CrlGenerator();
+            Kz.GammaTech.X509.X509Certificate x509Cert2 = certParser.ReadCertificate(cert2);
+            Kz.GammaTech.X509.X509V2CrlGenerator crlGen = new X509V2CrlGenerator();
 
             // The relative path resolves against the current working directory, not the
             // executable's folder.
@@ -91,7 +91,7 @@ namespace ExampleCRL
             // The stream is not writable, so the loaded key store bytes cannot be changed through
             // it.
             MemoryStream msp = new MemoryStream(data,false);
-            Kz.BelvaTro.Pkcs.Pkcs12Store store = new Kz.BelvaTro.Pkcs.Pkcs12Store(msp, pass);
+            Kz.GammaTech.Pkcs.Pkcs12Store store = new Kz.GammaTech.Pkcs.Pkcs12Store(msp, pass);
 
             string kName = null;
             // If several aliases hold keys, the last one listed wins. If none do, kName stays
@@ -162,7 +162,7 @@ namespace ExampleCRL
             }
 
 
-            LdapDirectoryIdentifier identifier = new LdapDirectoryIdentifier("192.168.7.6", 62222);
+            LdapDirectoryIdentifier identifier = new LdapDirectoryIdentifier(Environment.GetEnvironmentVariable("LDAP_HOST") ?? "192.168.7.6", 62222);
             NetworkCredential cridential = new NetworkCredential();
             cridential.UserName = "t=R";
 
