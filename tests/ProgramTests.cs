@@ -61,6 +61,13 @@ public class ProgramTests : IDisposable
         return (output, error.Result, run.ExitCode);
     }
 
+    string[] RunUntilReadKey(string project, string name)
+    {
+        var (output, error, _) = Run(project, name);
+        Assert.Contains("ReadKey", error);
+        return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+    }
+
     [Fact]
     public void ExampleCrlSignsItsCrlReadsItBackAndFetchesItFromTheDirectory()
     {
@@ -78,5 +85,12 @@ public class ProgramTests : IDisposable
         verifier.Init(false, store.GetCertificateChain(store.Aliases.Single())[0].Certificate.GetPublicKey());
         verifier.BlockUpdate(crl.GetTbsCertList());
         Assert.True(verifier.VerifySignature(crl.GetSignature()));
+    }
+
+    [Fact]
+    public void TestCreatePkcs7SignsAndVerifiesACmsMessage()
+    {
+        Assert.Equal(["Sign and verify test started", "Success", "1.2.643.2.2.19", "1.2.643.2.2.9", "C=KZ,O=Security,CN=Lumos", "Ready"],
+            RunUntilReadKey("002_TestCreatePkcs7/src", "TestCreatePkcs7"));
     }
 }

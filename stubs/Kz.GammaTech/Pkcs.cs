@@ -22,6 +22,13 @@ namespace Kz.GammaTech.Pkcs
 
         public X509CertificateEntry[] GetCertificateChain(string alias) =>
             store.GetCertificateChain(alias).Select(entry => new X509CertificateEntry(new X509Certificate(entry.Certificate.CertificateStructure))).ToArray();
+
+        internal static (Org.BouncyCastle.Crypto.AsymmetricKeyParameter Key, X509Certificate Certificate) ReadSigner(Stream input, string password)
+        {
+            var store = new Pkcs12Store(input, password.ToCharArray());
+            string alias = store.Aliases.First(store.IsKeyEntry);
+            return (store.GetKey(alias).Key.Key, store.GetCertificateChain(alias)[0].Certificate);
+        }
     }
 
     public record AsymmetricKeyEntry(AsymmetricKeyParameter Key);
