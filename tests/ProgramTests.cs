@@ -5,6 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Ocsp;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
@@ -22,6 +26,7 @@ public class ProgramTests : IDisposable
     {
         foreach (var file in Directory.GetFiles(Path.Combine(Root, "stubs/data")))
             File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+        Assert.False(Listening(), "port 62222 is taken");
         server = Start("stubs/LdapServer", "LdapServer");
         for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
     }
@@ -68,6 +73,13 @@ public class ProgramTests : IDisposable
         return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
     }
 
+    Pkcs12Store Store(string file, string password)
+    {
+        var store = new Pkcs12StoreBuilder().Build();
+        store.Load(File.OpenRead(Path.Combine(folder, file)), password.ToCharArray());
+        return store;
+    }
+
     [Fact]
     public void ExampleCrlSignsItsCrlReadsItBackAndFetchesItFromTheDirectory()
     {
@@ -79,8 +91,7 @@ public class ProgramTests : IDisposable
         Assert.Equal("1.3.6.1.4.1.6801.1.5.8", crl.SigAlgOid);
         Assert.Equal(["-a3bc297556a7ef33606dfce9bcde0784654305a0091ad5f1227607efdc03d24", "140c6c031ef45a5617cc9249daa098868fed13b6f30cd0ce1dbe95775146c554"],
             crl.GetRevokedCertificates().Select(entry => entry.SerialNumber.ToString(16)).Order());
-        var store = new Pkcs12StoreBuilder().Build();
-        store.Load(File.OpenRead(Path.Combine(folder, "1.p12")), "<pkcs12-password>".ToCharArray());
+        var store = Store("1.p12", "<pkcs12-password>");
         var verifier = SignerUtilities.GetSigner("GOST3411WITHECGOST3410");
         verifier.Init(false, store.GetCertificateChain(store.Aliases.Single())[0].Certificate.GetPublicKey());
         verifier.BlockUpdate(crl.GetTbsCertList());
@@ -92,5 +103,24 @@ public class ProgramTests : IDisposable
     {
         Assert.Equal(["Sign and verify test started", "Success", "1.2.643.2.2.19", "1.2.643.2.2.9", "C=KZ,O=Security,CN=Lumos", "Ready"],
             RunUntilReadKey("002_TestCreatePkcs7/src", "TestCreatePkcs7"));
+    }
+
+    [Fact]
+    public void OcspExampleGetsTheStatusOfItsCertificateFromTheDirectory()
+    {
+        const string serial = "-442997ee4ef24453e98f5feaaf9eebc8c24679a505810c221a25e127dec471d9";
+        Assert.Equal(["Done", "Status OK"], RunUntilReadKey("003_OcspExample/src", "OcspExample"));
+        var request = new OcspReq(File.ReadAllBytes(Path.Combine(folder, "req.bin")));
+        Assert.Equal(serial, request.GetRequestList().Single().GetCertID().SerialNumber.ToString(16));
+        Assert.Equal(OcspRespStatus.Successful, new OcspResp(File.ReadAllBytes(Path.Combine(folder, "resp.bin"))).Status);
+
+        var store = Store("1.p12", "<pkcs12-password>");
+        var generator = new X509V2CrlGenerator();
+        generator.SetIssuerDN(new X509Name("CN=CA"));
+        generator.SetThisUpdate(DateTime.UtcNow);
+        generator.AddCrlEntry(new BigInteger(serial, 16), DateTime.UtcNow, CrlReason.KeyCompromise);
+        var crl = generator.Generate(new Asn1SignatureFactory("GOST3411WITHECGOST3410", store.GetKey(store.Aliases.Single()).Key));
+        File.WriteAllBytes(Path.Combine(folder, "revoked.crl"), crl.GetEncoded());
+        Assert.Equal(["Done", "Status not OK"], RunUntilReadKey("003_OcspExample/src", "OcspExample"));
     }
 }

@@ -67,7 +67,7 @@ namespace OcspExample
          localFileStream.Close();
 
 
-         var localLdapDirectoryIdentifier = new LdapDirectoryIdentifier("192.168.7.6", 62222);
+         var localLdapDirectoryIdentifier = new LdapDirectoryIdentifier(Environment.GetEnvironmentVariable("LDAP_HOST") ?? "192.168.7.6", 62222);
          var localLdapConnection = new LdapConnection(localLdapDirectoryIdentifier);
          localLdapConnection.AuthType = AuthType.Basic;
          localLdapConnection.Bind();

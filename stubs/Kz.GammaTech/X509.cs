@@ -1,6 +1,7 @@
 // Stand-in for the GOST library's X509 namespace over BouncyCastle's certificate and CRL classes.
 using System.Collections.Generic;
 using System.Linq;
+using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Kz.GammaTech.Crypto;
 
@@ -11,6 +12,8 @@ namespace Kz.GammaTech.X509
         public new Asn1.X509.X509Name IssuerDN => new(base.IssuerDN);
 
         public new Asn1.X509.X509Name SubjectDN => new(base.SubjectDN);
+
+        public new Asn1.Asn1OctetString GetExtensionValue(DerObjectIdentifier oid) => base.GetExtensionValue(oid) is { } value ? new(value) : null;
     }
 
     public class X509CertificateParser
