@@ -123,4 +123,10 @@ public class ProgramTests : IDisposable
         File.WriteAllBytes(Path.Combine(folder, "revoked.crl"), crl.GetEncoded());
         Assert.Equal(["Done", "Status not OK"], RunUntilReadKey("003_OcspExample/src", "OcspExample"));
     }
+
+    [Fact]
+    public void ConsoleApplication24SignsAndVerifiesAnXmlDocument()
+    {
+        Assert.Equal(["Xml signed", "Xml verifyed", "C=KZ,O=Security,CN=XML Signer"], RunUntilReadKey("004_ConsoleApplication24/src", "ConsoleApplication24"));
+    }
 }
