@@ -14,6 +14,6 @@ namespace Kz.GammaTech.Asn1.X509
     {
         public static AuthorityKeyIdentifier GetInstance(object obj) => new(Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(obj));
 
-        public byte[] GetKeyIdentifier() => identifier.GetKeyIdentifier();
+        public byte[] GetKeyIdentifier() => identifier.KeyIdentifier?.GetOctets();
     }
 }

@@ -68,9 +68,10 @@ namespace LdapServer
             else if (operation == 3)
             {
                 var baseDn = (Asn1OctetString)request[0];
+                var issuer = new X509Name(Encoding.UTF8.GetString(baseDn.GetOctets()));
                 foreach (var crl in Crls())
                 {
-                    if (crl.IssuerDN.Equivalent(new X509Name(Encoding.UTF8.GetString(baseDn.GetOctets()))))
+                    if (crl.IssuerDN.Equivalent(issuer))
                     {
                         var attribute = new DerSequence(new DerOctetString(Encoding.UTF8.GetBytes("certificateRevocationList")), new DerSet(new DerOctetString(crl.GetEncoded())));
                         yield return (4, new DerSequence(baseDn, new DerSequence(attribute)));
