@@ -24,9 +24,11 @@ namespace Kz.GammaTech.Ocsp
 
     public class OcspResp(byte[] response) : Org.BouncyCastle.Ocsp.OcspResp(response)
     {
-        public new object GetResponseObject() => base.GetResponseObject() is Org.BouncyCastle.Ocsp.BasicOcspResp basic
-            ? new BasicOcspResp(BasicOcspResponse.GetInstance(basic.GetEncoded()))
-            : base.GetResponseObject();
+        public new object GetResponseObject()
+        {
+            object response = base.GetResponseObject();
+            return response is Org.BouncyCastle.Ocsp.BasicOcspResp basic ? new BasicOcspResp(BasicOcspResponse.GetInstance(basic.GetEncoded())) : response;
+        }
     }
 
     public class BasicOcspResp(BasicOcspResponse response) : Org.BouncyCastle.Ocsp.BasicOcspResp(response)
@@ -36,9 +38,11 @@ namespace Kz.GammaTech.Ocsp
 
     public class SingleResp(SingleResponse response) : Org.BouncyCastle.Ocsp.SingleResp(response)
     {
-        public new object GetCertStatus() => base.GetCertStatus() is Org.BouncyCastle.Ocsp.RevokedStatus
-            ? new RevokedStatus(RevokedInfo.GetInstance(response.CertStatus.Status))
-            : base.GetCertStatus();
+        public new object GetCertStatus()
+        {
+            object status = base.GetCertStatus();
+            return status is Org.BouncyCastle.Ocsp.RevokedStatus ? new RevokedStatus(RevokedInfo.GetInstance(response.CertStatus.Status)) : status;
+        }
     }
 
     public class RevokedStatus(RevokedInfo info) : Org.BouncyCastle.Ocsp.RevokedStatus(info);
