@@ -80,9 +80,21 @@ public class ProgramTests : IDisposable
         return store;
     }
 
+    void WriteCrl(string file, string issuer, BigInteger serial)
+    {
+        var store = Store("1.p12", "<pkcs12-password>");
+        var generator = new X509V2CrlGenerator();
+        generator.SetIssuerDN(new X509Name(issuer));
+        generator.SetThisUpdate(DateTime.UtcNow);
+        generator.AddCrlEntry(serial, DateTime.UtcNow, CrlReason.KeyCompromise);
+        var crl = generator.Generate(new Asn1SignatureFactory("GOST3411WITHECGOST3410", store.GetKey(store.Aliases.Single()).Key));
+        File.WriteAllBytes(Path.Combine(folder, file), crl.GetEncoded());
+    }
+
     [Fact]
     public void ExampleCrlSignsItsCrlReadsItBackAndFetchesItFromTheDirectory()
     {
+        WriteCrl("root.crl", "C=KZ,O=Security,CN=Test Root", BigInteger.One);
         var (output, error, exit) = Run("001_ExampleCRL/src", "ExampleCRL");
 
         Assert.True(exit == 0, error);
@@ -92,8 +104,10 @@ public class ProgramTests : IDisposable
         Assert.Equal(["-a3bc297556a7ef33606dfce9bcde0784654305a0091ad5f1227607efdc03d24", "140c6c031ef45a5617cc9249daa098868fed13b6f30cd0ce1dbe95775146c554"],
             crl.GetRevokedCertificates().Select(entry => entry.SerialNumber.ToString(16)).Order());
         var store = Store("1.p12", "<pkcs12-password>");
+        var signer = store.GetCertificateChain(store.Aliases.Single())[0].Certificate;
+        Assert.Equal(signer.SubjectDN, crl.IssuerDN);
         var verifier = SignerUtilities.GetSigner("GOST3411WITHECGOST3410");
-        verifier.Init(false, store.GetCertificateChain(store.Aliases.Single())[0].Certificate.GetPublicKey());
+        verifier.Init(false, signer.GetPublicKey());
         verifier.BlockUpdate(crl.GetTbsCertList());
         Assert.True(verifier.VerifySignature(crl.GetSignature()));
     }
@@ -114,13 +128,7 @@ public class ProgramTests : IDisposable
         Assert.Equal(serial, request.GetRequestList().Single().GetCertID().SerialNumber.ToString(16));
         Assert.Equal(OcspRespStatus.Successful, new OcspResp(File.ReadAllBytes(Path.Combine(folder, "resp.bin"))).Status);
 
-        var store = Store("1.p12", "<pkcs12-password>");
-        var generator = new X509V2CrlGenerator();
-        generator.SetIssuerDN(new X509Name("CN=CA"));
-        generator.SetThisUpdate(DateTime.UtcNow);
-        generator.AddCrlEntry(new BigInteger(serial, 16), DateTime.UtcNow, CrlReason.KeyCompromise);
-        var crl = generator.Generate(new Asn1SignatureFactory("GOST3411WITHECGOST3410", store.GetKey(store.Aliases.Single()).Key));
-        File.WriteAllBytes(Path.Combine(folder, "revoked.crl"), crl.GetEncoded());
+        WriteCrl("revoked.crl", "CN=CA", new BigInteger(serial, 16));
         Assert.Equal(["Done", "Status not OK"], RunUntilReadKey("003_OcspExample/src", "OcspExample"));
     }
 

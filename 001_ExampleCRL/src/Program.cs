@@ -108,7 +108,7 @@ namespace ExampleCRL
             AsymmetricKeyParameter privateKey = key.Key;
             X509CertificateEntry[] chain = store.GetCertificateChain(kName);
 
-            // The first chain element is the certificate of the signing key, and its issuer DN
+            // The first chain element is the certificate of the signing key, and its subject DN
             // becomes the list's issuer.
             X509Certificate g = chain[0].Certificate;
             int co = g.GetBasicConstraints();
@@ -119,7 +119,7 @@ namespace ExampleCRL
             // slightly. Both are local time.
             crlGen.AddCrlEntry(x509Cert1.SerialNumber, System.DateTime.Now, 2);
             crlGen.AddCrlEntry(x509Cert2.SerialNumber, System.DateTime.Now, 3);
-            crlGen.SetIssuerDN(g.IssuerDN);
+            crlGen.SetIssuerDN(g.SubjectDN);
             
             crlGen.SetSignatureAlgorithm("1.3.6.1.4.1.6801.1.5.8");
             crlGen.SetThisUpdate(DateTime.Now);
@@ -205,7 +205,7 @@ namespace ExampleCRL
                     }
                 }
             }
-
+            connection.Dispose();
         }
     }
 }

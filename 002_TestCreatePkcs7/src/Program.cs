@@ -16,8 +16,7 @@ namespace TestCreatePkcs7
 
             //Create a stream for certificate file
             StreamReader pkcs12File = new StreamReader("lumos.p12");
-            // The reader is never disposed, so the file stays open for the whole run; GenerateCMS
-            // reads the container through this base stream.
+            // GenerateCMS reads the container through this base stream; the reader is closed after it.
             Stream pkcs12 = pkcs12File.BaseStream;
 
             //Create cms object
@@ -29,6 +28,7 @@ namespace TestCreatePkcs7
 
             //Create a PKCS#7
             cms.GenerateCMS();
+            pkcs12File.Close();
 
             //Our PKCS#7 is in cms.output
             byte[] output = cms.output;

@@ -62,7 +62,7 @@ namespace OcspExample
 
 
          FileInfo localFileInfo = new FileInfo("req.bin");
-         FileStream localFileStream = localFileInfo.OpenWrite();
+         FileStream localFileStream = localFileInfo.Create();
          localFileStream.Write(localOcspReq.GetEncoded(), 0, localOcspReq.GetEncoded().Length);
          localFileStream.Close();
 
@@ -74,7 +74,7 @@ namespace OcspExample
          var localExtendedRequest = new ExtendedRequest("1.3.6.1.4.1.6801.11.1.1", localOcspReq.GetEncoded());
          DirectoryResponse localDirectoryResponse = localLdapConnection.SendRequest(localExtendedRequest);
          var localExtendedResponse = (ExtendedResponse)localDirectoryResponse;
-
+         localLdapConnection.Dispose();
 
 
          OcspResp localOcspResp = new OcspResp(localExtendedResponse.ResponseValue);
@@ -89,7 +89,7 @@ namespace OcspExample
          }
 
          BasicOcspResp localBasicOcspResp = (BasicOcspResp)localOcspResp.GetResponseObject();
-         SingleResp[] arrayOfSingleResp = localBasicOcspResp.Responses;
+         SingleResp[] arrayOfSingleResp = localBasicOcspResp?.Responses ?? new SingleResp[0];
          int[] arrayOfInt1 = new int[arrayOfSingleResp.Length];
          for (int i = 0; i < arrayOfSingleResp.Length; i++)
          {
@@ -124,7 +124,7 @@ namespace OcspExample
 
 
          FileInfo localFileInfo1 = new FileInfo("resp.bin");
-         FileStream localFileStream1 = localFileInfo1.OpenWrite();
+         FileStream localFileStream1 = localFileInfo1.Create();
          localFileStream1.Write(localOcspResp.GetEncoded(), 0, localOcspResp.GetEncoded().Length);
          localFileStream1.Close();
 

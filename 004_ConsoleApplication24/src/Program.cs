@@ -25,6 +25,8 @@ namespace ConsoleApplication24
             System.IO.Stream KeyData = SrKey.BaseStream;
             // The last argument is the password for the PKCS#12 key stream.
             signature.SignXmlFile(msInput, msSignedXml, KeyData, "123456789");
+            SrKey.Close();
+            sr.Close();
             Console.WriteLine("Xml signed");
             byte[] content = msInput.ToArray();
             byte[] signedxml = msSignedXml.ToArray();
