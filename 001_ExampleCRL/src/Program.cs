@@ -5,6 +5,7 @@ using System.IO;
 using Kz.GammaTech.Utilities.Encoders;
 using Kz.GammaTech.Pkcs;
 using Kz.GammaTech.Crypto;
+using Kz.GammaTech.Asn1.Gamma;
 using System.DirectoryServices.Protocols;
 using System.Net;
 using System.Collections;
@@ -121,7 +122,7 @@ namespace ExampleCRL
             crlGen.AddCrlEntry(x509Cert2.SerialNumber, System.DateTime.Now, 3);
             crlGen.SetIssuerDN(g.SubjectDN);
             
-            crlGen.SetSignatureAlgorithm("1.3.6.1.4.1.6801.1.5.8");
+            crlGen.SetSignatureAlgorithm(GammaObjectIdentifiers.GostR3410x2001.Id);
             crlGen.SetThisUpdate(DateTime.Now);
 
             // Issuer, algorithm and this-update must be set before Generate, which signs with the
