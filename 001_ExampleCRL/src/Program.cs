@@ -111,8 +111,8 @@ namespace ExampleCRL
 
             // The first chain element is the certificate of the signing key, and its subject DN
             // becomes the list's issuer.
-            X509Certificate g = chain[0].Certificate;
-            int co = g.GetBasicConstraints();
+            X509Certificate signerCert = chain[0].Certificate;
+            int pathLength = signerCert.GetBasicConstraints();
 
 
 
@@ -120,7 +120,7 @@ namespace ExampleCRL
             // slightly. Both are local time.
             crlGen.AddCrlEntry(x509Cert1.SerialNumber, System.DateTime.Now, 2);
             crlGen.AddCrlEntry(x509Cert2.SerialNumber, System.DateTime.Now, 3);
-            crlGen.SetIssuerDN(g.SubjectDN);
+            crlGen.SetIssuerDN(signerCert.SubjectDN);
             
             crlGen.SetSignatureAlgorithm(GammaObjectIdentifiers.GostR3410x2001.Id);
             crlGen.SetThisUpdate(DateTime.Now);
@@ -128,13 +128,13 @@ namespace ExampleCRL
             // Issuer, algorithm and this-update must be set before Generate, which signs with the
             // key from the store.
             X509Crl ret = crlGen.Generate(privateKey); //done
-            byte[] byter = ret.GetEncoded();
+            byte[] crlBytes = ret.GetEncoded();
 
            
             // Create overwrites any existing file at this path.
             FileInfo fic = new FileInfo("c:\\crl.crl");
             FileStream fsc = fic.Create();
-            fsc.Write(byter, 0, byter.Length);
+            fsc.Write(crlBytes, 0, crlBytes.Length);
             fsc.Close();
 
 
@@ -164,11 +164,11 @@ namespace ExampleCRL
 
 
             LdapDirectoryIdentifier identifier = new LdapDirectoryIdentifier(Environment.GetEnvironmentVariable("LDAP_HOST") ?? "192.168.7.6", 62222);
-            NetworkCredential cridential = new NetworkCredential();
-            cridential.UserName = "t=R";
+            NetworkCredential credential = new NetworkCredential();
+            credential.UserName = "t=R";
 
             LdapConnection connection = new LdapConnection(identifier);
-            connection.Credential = cridential;
+            connection.Credential = credential;
             connection.AuthType = AuthType.Basic;
             connection.Bind();
 
@@ -198,8 +198,8 @@ namespace ExampleCRL
                             while (iter.MoveNext())
                             {
                                 l++;
-                                byte[] temo = (byte[])iter.Current;
-                                X509Crl crl123 = prs.ReadCrl(temo);
+                                byte[] value = (byte[])iter.Current;
+                                X509Crl publishedCrl = prs.ReadCrl(value);
                                 
                             }
                         }
