@@ -27,59 +27,58 @@ namespace OcspExample
          String str4 = "MIICPDCCAeWgAwIBAgIgupFgHOU+XYSmgc1orRWcIruMIs1v8dXXsaOZ4DOaJSUwDgYKKwYBBAG1EQECAgUAMCkxCzAJBgNVBAMTAkNBMQ0wCwYDVQQKEwRLSVNDMQswCQYDVQQGEwJLWjAeFw0wOTAzMDIxMzAxNTBaFw0xOTAyMjgxMzAxNTBaMCkxCzAJBgNVBAMTAkNBMQ0wCwYDVQQKEwRLSVNDMQswCQYDVQQGEwJLWjBjMA4GCisGAQQBtREBBQgFAANRAAYCAAA6qgAAAEVDMQACAABBg40oAsCcHx3ZhJesrDh04ZzVEEciAZiAsQcmt8IVWjjGDeEGuEBjuorGlFtIm+Sqmo1Uuzn0KvxdPRloXU/so4HQMIHNMBIGA1UdEwEB/wQIMAYBAf8CAQMwDgYDVR0PAQH/BAQDAgEGMCkGA1UdDgQiBCC6kWAc5T5dhKaBzWitFZwiu4wizW/x1dexo5ngM5olJTB8BgNVHSMEdTBzgCC6kWAc5T5dhKaBzWitFZwiu4wizW/x1dexo5ngM5olJaEtpCswKTELMAkGA1UEAxMCQ0ExDTALBgNVBAoTBEtJU0MxCzAJBgNVBAYTAktagiC6kWAc5T5dhKaBzWitFZwiu4wizW/x1dexo5ngM5olJTAOBgorBgEEAbURAQICBQADQQCl0CeYNVU9rDUMKYHTCGU+uUci/Bni+pn0zHt+k8vgaU1d9+fQzwxamWnKjh1P8Hx7OhHhhUZVYifRyo4dYK9U";
          byte[] cd = Base64.Decode(str4);
 
-         X509CertificateParser localX509CertificateParser = new X509CertificateParser();
-         X509Certificate localX509Certificate1 = localX509CertificateParser.ReadCertificate(cc);
-         X509Certificate localX509Certificate2 = localX509CertificateParser.ReadCertificate(cd);
+         X509CertificateParser certParser = new X509CertificateParser();
+         X509Certificate cert = certParser.ReadCertificate(cc);
+         X509Certificate issuerCert = certParser.ReadCertificate(cd);
 
 
-         Byte[] arrayOfBytes1 = new Byte[32];
-         Asn1OctetString localAsn1OctetString =
-            (Asn1OctetString)localX509Certificate1.GetExtensionValue(X509Extensions.AuthorityKeyIdentifier);
-         if (localAsn1OctetString != null)
+         Byte[] keyIdentifier = new Byte[32];
+         Asn1OctetString extensionValue =
+            (Asn1OctetString)cert.GetExtensionValue(X509Extensions.AuthorityKeyIdentifier);
+         if (extensionValue != null)
          {
-            AuthorityKeyIdentifier localAuthorityKeyIdentifier =
-               AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(localAsn1OctetString.GetOctets()));
-            if (localAuthorityKeyIdentifier.GetKeyIdentifier() != null)
+            AuthorityKeyIdentifier authorityKeyIdentifier =
+               AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(extensionValue.GetOctets()));
+            if (authorityKeyIdentifier.GetKeyIdentifier() != null)
             {
-               arrayOfBytes1 = localAuthorityKeyIdentifier.GetKeyIdentifier();
+               keyIdentifier = authorityKeyIdentifier.GetKeyIdentifier();
             }
          }
 
 
-         X509Name localX509Name1 = localX509Certificate2.IssuerDN;
-         CertificateID localCertificateID = new CertificateID("1.3.6.1.4.1.6801.1.1.1", localX509Certificate2,
-                                                              localX509Certificate1.SerialNumber);
+         X509Name issuerName = issuerCert.IssuerDN;
+         CertificateID certId = new CertificateID("1.3.6.1.4.1.6801.1.1.1", issuerCert,
+                                                  cert.SerialNumber);
 
-         OcspReqGenerator localOcspReqGenerator = new OcspReqGenerator();
-         localOcspReqGenerator.AddRequest(localCertificateID);
-         localOcspReqGenerator.SetRequestorName(localX509Certificate1.SubjectDN);
-         X509Certificate[] localObject =
+         OcspReqGenerator reqGenerator = new OcspReqGenerator();
+         reqGenerator.AddRequest(certId);
+         reqGenerator.SetRequestorName(cert.SubjectDN);
+         X509Certificate[] chain =
             new X509Certificate[1] {
-                                      localX509Certificate1
+                                      cert
                                    };
-         OcspReq localOcspReq = localOcspReqGenerator.Generate(GammaObjectIdentifiers.GostR3410x2001.Id,
-                                                               null, localObject);
+         OcspReq ocspReq = reqGenerator.Generate(GammaObjectIdentifiers.GostR3410x2001.Id,
+                                                 null, chain);
 
 
-         FileInfo localFileInfo = new FileInfo("req.bin");
-         FileStream localFileStream = localFileInfo.Create();
-         localFileStream.Write(localOcspReq.GetEncoded(), 0, localOcspReq.GetEncoded().Length);
-         localFileStream.Close();
+         FileInfo reqFile = new FileInfo("req.bin");
+         FileStream reqStream = reqFile.Create();
+         reqStream.Write(ocspReq.GetEncoded(), 0, ocspReq.GetEncoded().Length);
+         reqStream.Close();
 
 
-         var localLdapDirectoryIdentifier = new LdapDirectoryIdentifier(Environment.GetEnvironmentVariable("LDAP_HOST") ?? "192.168.7.6", 62222);
-         var localLdapConnection = new LdapConnection(localLdapDirectoryIdentifier);
-         localLdapConnection.AuthType = AuthType.Basic;
-         localLdapConnection.Bind();
-         var localExtendedRequest = new ExtendedRequest("1.3.6.1.4.1.6801.11.1.1", localOcspReq.GetEncoded());
-         DirectoryResponse localDirectoryResponse = localLdapConnection.SendRequest(localExtendedRequest);
-         var localExtendedResponse = (ExtendedResponse)localDirectoryResponse;
-         localLdapConnection.Dispose();
+         var identifier = new LdapDirectoryIdentifier(Environment.GetEnvironmentVariable("LDAP_HOST") ?? "192.168.7.6", 62222);
+         var connection = new LdapConnection(identifier);
+         connection.AuthType = AuthType.Basic;
+         connection.Bind();
+         var request = new ExtendedRequest("1.3.6.1.4.1.6801.11.1.1", ocspReq.GetEncoded());
+         var response = (ExtendedResponse)connection.SendRequest(request);
+         connection.Dispose();
 
 
-         OcspResp localOcspResp = new OcspResp(localExtendedResponse.ResponseValue);
-         OCSPHelper localOCSPHelper = new OCSPHelper();
-         if (localOcspResp.Status == 0)
+         OcspResp ocspResp = new OcspResp(response.ResponseValue);
+         OCSPHelper helper = new OCSPHelper();
+         if (ocspResp.Status == 0)
          {
             Console.WriteLine("Done");
          }
@@ -88,45 +87,45 @@ namespace OcspExample
             Console.WriteLine("Error");
          }
 
-         BasicOcspResp localBasicOcspResp = (BasicOcspResp)localOcspResp.GetResponseObject();
-         SingleResp[] arrayOfSingleResp = localBasicOcspResp?.Responses ?? new SingleResp[0];
-         int[] arrayOfInt1 = new int[arrayOfSingleResp.Length];
-         for (int i = 0; i < arrayOfSingleResp.Length; i++)
+         BasicOcspResp basicResp = (BasicOcspResp)ocspResp.GetResponseObject();
+         SingleResp[] responses = basicResp?.Responses ?? new SingleResp[0];
+         int[] statuses = new int[responses.Length];
+         for (int i = 0; i < responses.Length; i++)
          {
 
             try
             {
-               CertStatus localCertStatus = (CertStatus)arrayOfSingleResp[i].GetCertStatus();
-               arrayOfInt1[i] = 0;
+               CertStatus certStatus = (CertStatus)responses[i].GetCertStatus();
+               statuses[i] = 0;
             }
-            catch (InvalidCastException localInvalidCastException1)
+            catch (InvalidCastException)
             {                
                try
                {
-                  RevokedStatus localRevokedStatus = (RevokedStatus)arrayOfSingleResp[i].GetCertStatus();
-                  arrayOfInt1[i] = 1;
+                  RevokedStatus revokedStatus = (RevokedStatus)responses[i].GetCertStatus();
+                  statuses[i] = 1;
                }
-               catch (InvalidCastException localInvalidCastException2)
+               catch (InvalidCastException)
                {
-                  arrayOfInt1[i] = 2;
+                  statuses[i] = 2;
                }
 
             }
          }
 
-         for (int i = 0; i < arrayOfInt1.Length; i++)
+         for (int i = 0; i < statuses.Length; i++)
          {
-            if (arrayOfInt1[i] != 0)
+            if (statuses[i] != 0)
                Console.WriteLine("Status not OK");
             else
                Console.WriteLine("Status OK");
          }
 
 
-         FileInfo localFileInfo1 = new FileInfo("resp.bin");
-         FileStream localFileStream1 = localFileInfo1.Create();
-         localFileStream1.Write(localOcspResp.GetEncoded(), 0, localOcspResp.GetEncoded().Length);
-         localFileStream1.Close();
+         FileInfo respFile = new FileInfo("resp.bin");
+         FileStream respStream = respFile.Create();
+         respStream.Write(ocspResp.GetEncoded(), 0, ocspResp.GetEncoded().Length);
+         respStream.Close();
 
          Console.ReadKey();
       }
