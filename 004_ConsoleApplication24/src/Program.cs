@@ -29,6 +29,8 @@ namespace ConsoleApplication24
             sr.Close();
             Console.WriteLine("Xml signed");
             byte[] content = msInput.ToArray();
+            // ToArray copies only the written length, unlike GetBuffer, whose spare capacity would
+            // add trailing zeros to the document.
             byte[] signedxml = msSignedXml.ToArray();
             long mspos = msSignedXml.Seek(0, SeekOrigin.Begin);
             byte[] bytes = msSignedXml.GetBuffer();
@@ -40,12 +42,9 @@ namespace ConsoleApplication24
             fs1.Close();
 
 
-            // ToArray copies only the written length, unlike GetBuffer, whose spare capacity would
-            // add trailing zeros to the document.
-            byte[] b11 = msSignedXml.ToArray();
             // Verification gets a fresh stream positioned at zero, independent of msSignedXml's
             // position.
-            MemoryStream msSignedXml1 = new MemoryStream(b11);
+            MemoryStream msSignedXml1 = new MemoryStream(signedxml);
             bool isValidXmlFile = signature.VerifyXmlFile(msSignedXml1);
             if (isValidXmlFile)
             {
